@@ -1,0 +1,10 @@
+namespace cKontoExample
+{
+    public enum UpdateStatus
+    {
+        Manual,
+        FirstRun,
+        CKontoNotFound,
+        AutomaticUpdate
+    }
+}
