@@ -146,6 +146,7 @@ namespace SelreTix.Web.WebUpdater
                 readerSettings.DtdProcessing = DtdProcessing.Ignore;
                 readerSettings.XmlResolver = null;
                 XPathDocument doc = new XPathDocument(XmlReader.Create(s, readerSettings));
+                s.Close();
                 XPathNavigator nav = doc.CreateNavigator();
 
                 XPathNodeIterator Items = nav.Select("//UpdateInfo/*");
