@@ -4,6 +4,7 @@
 GET <path>?Version=X answers the UpdateInfo XML that WebUpdater.GetCurrentVersion() reads, listing every
 file of the served folder; GET /files/<name> serves that file, answering a Range request with 206 and the
 rest of the file, since WebDownloader resumes. Bound to 127.0.0.1; prints the port it listens on.
+By default it serves the cKonto stand-in's build output as version 1.0 (the version in its banks.txt).
 """
 import argparse
 import os
@@ -11,9 +12,10 @@ import urllib.parse
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from xml.sax.saxutils import escape, quoteattr
 
+here = os.path.dirname(os.path.abspath(__file__))
 parser = argparse.ArgumentParser(description=__doc__.splitlines()[0])
 parser.add_argument('--port', type=int, default=8421, help='0 takes a free port')
-parser.add_argument('--folder', default='.')
+parser.add_argument('--folder', default=os.path.join(here, '..', 'cKonto', 'bin', 'Debug', 'net48'))
 parser.add_argument('--version', default='1.0', help='the current version')
 parser.add_argument('--success-message', default='cKonto was updated.')
 options = parser.parse_args()
