@@ -91,9 +91,9 @@ namespace SelreTix.Web.WebUpdater
             this.queue.Start();
         }
 
-        private string GetTargetPath(WebUpdateFile File)
+        private string GetTargetPath(WebUpdateFile UpdateFile)
         {
-            return Path.Combine(this.updater.TargetFolder, File.LocalFileName);
+            return Path.Combine(this.updater.TargetFolder, UpdateFile.LocalFileName);
         }
 
         private void Queue_OnStatusChanged(object sender, EasyQueueEventArgs e)
