@@ -31,7 +31,8 @@ namespace cKonto
                 }
                 else if (line.Contains("="))
                 {
-                    info[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+                    string[] pair = line.Split(new[] { '=' }, 2);
+                    info[pair[0]] = pair[1];
                 }
             }
 
@@ -56,12 +57,13 @@ namespace cKonto
             Dictionary<string, string> p = new Dictionary<string, string>();
             foreach (string part in parameterString.Split('&'))
             {
-                if (part.IndexOf('=') <= 0)
+                string[] pair = part.Split(new[] { '=' }, 2);
+                if (pair.Length < 2 || pair[0] == "")
                 {
                     return "code=6";
                 }
 
-                p[part.Substring(0, part.IndexOf('=')).ToLower()] = part.Substring(part.IndexOf('=') + 1);
+                p[pair[0].ToLower()] = pair[1];
             }
 
             if (mode == "search")

@@ -169,7 +169,7 @@ namespace cKontoExample
             updater.ShowUpdateMessage = Status == UpdateStatus.Manual;
             updater.OnSuccess += (sender, e) =>
             {
-                this.ckonto.SetExecutablePath(Path.Combine(this.programFolder, "cKonto.exe"));
+                this.ckonto.SetExecutablePath(this.ckonto.CKontoPath);
                 this.ShowVersion();
             };
             updater.CheckUpdate();
