@@ -43,6 +43,32 @@ namespace Tests
         }
 
         [Fact]
+        public void FailedAndCancelledTasksAreNotReportedAsFinished()
+        {
+            EasyQueue queue = new EasyQueue { AvailableSlots = 1 };
+            queue.AddTask(new WebDownloader("http://127.0.0.1/", ""));
+            queue.AddTask(new DummyWorker(50));
+            List<EasyQueueSlotStatus> ends = new List<EasyQueueSlotStatus>();
+            ManualResetEvent working = new ManualResetEvent(false), stopped = new ManualResetEvent(false);
+            bool finished = false;
+            queue.OnTaskFinished += (sender, e) => finished = true;
+            queue.OnStatusChanged += (sender, e) =>
+            {
+                if (e.ProgressPercentage > 0) working.Set();
+                if (e.Status == EasyQueueSlotStatus.Error || e.Status == EasyQueueSlotStatus.Stopped) lock (ends) ends.Add(e.Status);
+                if (e.Status == EasyQueueSlotStatus.Stopped) stopped.Set();
+            };
+            queue.Start();
+            Assert.True(working.WaitOne(30000));
+
+            queue.Stop();
+
+            Assert.True(stopped.WaitOne(30000));
+            Assert.False(finished);
+            lock (ends) Assert.Equal(new List<EasyQueueSlotStatus> { EasyQueueSlotStatus.Error, EasyQueueSlotStatus.Stopped }, ends);
+        }
+
+        [Fact]
         public void StopCancelsRunningTaskAndStartsNoOther()
         {
             EasyQueue queue = new EasyQueue { AvailableSlots = 1 };

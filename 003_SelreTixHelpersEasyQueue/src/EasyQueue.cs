@@ -258,19 +258,21 @@ namespace SelreTix.Helpers.EasyQueue
             int taskSlotIndex = slots.GetSlotIndex(bw);
 
             // error?
-            if (e.Error != null && onTaskError != null)
+            if (e.Error != null)
             {
                 if (onStatusChanged != null)
                     onStatusChanged(this, new EasyQueueEventArgs(taskSlotIndex, EasyQueueSlotStatus.Error, 0, null));
-                onTaskError(this, new EasyQueueTaskEventArgs(bw, taskSlotIndex, e.Error));
+                if (onTaskError != null)
+                    onTaskError(this, new EasyQueueTaskEventArgs(bw, taskSlotIndex, e.Error));
             }
 
             // stopped manually?
-            else if (e.Cancelled && onTaskCancelled != null)
+            else if (e.Cancelled)
             {
                 if (onStatusChanged != null)
                     onStatusChanged(this, new EasyQueueEventArgs(taskSlotIndex, EasyQueueSlotStatus.Stopped, 0, null));
-                onTaskCancelled(this, new EasyQueueTaskEventArgs(bw, taskSlotIndex));
+                if (onTaskCancelled != null)
+                    onTaskCancelled(this, new EasyQueueTaskEventArgs(bw, taskSlotIndex));
             }
 
             // no errors?
