@@ -30,6 +30,24 @@ namespace Tests
         }
 
         [Fact]
+        public void WebDownloaderStartsAnewWhenTheRangeIsIgnoredAndReleasesAFailedDownload()
+        {
+            string folder = Helpers.NewFolder(), target = Path.Combine(folder, "info.xml");
+            File.WriteAllText(target, "partial");
+            using (UpdateServer server = new UpdateServer(Helpers.NewFolder(), "1.0"))
+            {
+                // the update XML is always answered whole (200), whatever the range
+                string url = server.UpdateCheckUrl + "?Version=1.0";
+                Assert.Null(Helpers.Run(new WebDownloader(url, target)));
+                Assert.Equal(new System.Net.WebClient().DownloadData(url), File.ReadAllBytes(target));
+
+                // a target that can't be written fails after the answer: its connection must be free again
+                for (int i = 0; i < 3; i++) Assert.NotNull(Helpers.Run(new WebDownloader(url, folder)));
+                Assert.Null(Helpers.Run(new WebDownloader(url, target)));
+            }
+        }
+
+        [Fact]
         public void CheckUpdateDownloadsListedFilesOnlyWhenVersionDiffers()
         {
             string served = Helpers.NewFolder(), target = Helpers.NewFolder();

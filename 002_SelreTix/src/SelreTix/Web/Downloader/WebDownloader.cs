@@ -66,28 +66,38 @@ namespace SelreTix.Web.Downloader
             req.AddRange(bytesReceivedPreviously);
             System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
             System.IO.Stream st = resp.GetResponseStream();
+            // a server that ignores the range sends the whole file: start it anew
+            if (resp.StatusCode != System.Net.HttpStatusCode.PartialContent) { bytesReceivedPreviously = 0; }
             System.IO.FileMode fm = (bytesReceivedPreviously > 0 ? System.IO.FileMode.Append : System.IO.FileMode.Create);
-            System.IO.FileStream so = new System.IO.FileStream(TargetFilePath, fm);
-            byte[] by = new byte[2048];
-
-            while (true)
+            System.IO.FileStream so = null;
+            try
             {
-                if (CancellationPending)
+                so = new System.IO.FileStream(TargetFilePath, fm);
+                byte[] by = new byte[2048];
+
+                while (true)
                 {
-                    e.Cancel = true;
-                    break;
+                    if (CancellationPending)
+                    {
+                        e.Cancel = true;
+                        break;
+                    }
+
+                    int dl = st.Read(by, 0, by.Length);
+                    if (dl <= 0) { break; }
+
+                    so.Write(by, 0, dl);
+
+                    int progress = (int)((float)so.Length / (float)(bytesReceivedPreviously + resp.ContentLength) * 100);
+                    ReportProgress(progress, DownloadUrl);
                 }
-
-                int dl = st.Read(by, 0, by.Length);
-                if (dl <= 0) { break; }
-
-                so.Write(by, 0, dl);
-
-                int progress = (int)((float)so.Length / (float)(bytesReceivedPreviously + resp.ContentLength) * 100);
-                ReportProgress(progress, DownloadUrl);
             }
-            st.Close();
-            so.Close();
+            finally
+            {
+                st.Close();
+                if (so != null) { so.Close(); }
+                resp.Close();
+            }
 
             e.Result = 1;
         }
