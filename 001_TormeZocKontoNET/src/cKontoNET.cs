@@ -506,7 +506,7 @@ namespace TormeZo.cKontoNET
             string output = Execute("search -allinfo \"" + arguments + "\"");
             
             // Remove linefeeds
-            output = output.Replace("\r", "");
+            output = output.Replace("\r", "").TrimEnd('\n');
 
             // separate result block lines
             int linecounter = 1;

@@ -200,8 +200,8 @@ namespace cKonto
             Func<string, string, bool> start = (value, key) => !p.ContainsKey(key) || value.StartsWith(p[key]);
             List<Bank> found = banks.Where(b => part(b.Name, "nam") && part(b.Location, "loc") && start(b.Code, "blz") && start(b.Zip, "zip")).ToList();
 
-            // one line a bank, then the code on a last line with no newline after it
-            return string.Concat(found.Take(max).Select(b => BankFields(b) + "\n")) + "code=" + (found.Count == 0 ? 0 : found.Count > max ? 9 : 1);
+            // one line a bank, then the code on a last line
+            return string.Concat(found.Take(max).Select(b => BankFields(b) + "\n")) + "code=" + (found.Count == 0 ? 0 : found.Count > max ? 9 : 1) + "\n";
         }
     }
 }
