@@ -32,40 +32,13 @@ namespace SelreTix.Web.WebUpdater
         public string MsgSearch { get; set; } = "Suche aktuelle Versionsnummer...";
         public string MsgConfirmUpdateTitle { get; set; } = "Update";
         public string MsgDownloadPanelTitle { get; set; } = "Lade Updates...";
-        private EventHandler OnSuccessEvent;
         /// <summary>
         /// Occurs when the update downloaded successfully.
         /// </summary>
-        public event EventHandler OnSuccess // EventHandler
-        {
-            add
-            {
-                EventHandler handler = this.OnSuccessEvent;
-                EventHandler eventHandler;
-                do
-                {
-                    eventHandler = handler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.OnSuccessEvent, value2, eventHandler);
-                }
-                while (handler != eventHandler);
-            }
-            remove
-            {
-                EventHandler handler = this.OnSuccessEvent;
-                EventHandler eventHandler;
-                do
-                {
-                    eventHandler = handler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.OnSuccessEvent, value2, eventHandler);
-                }
-                while (handler != eventHandler);
-            }
-        }
+        public event EventHandler OnSuccess;
         internal void TriggerSuccess()
         {
-            if (this.OnSuccessEvent != null) this.OnSuccessEvent(this, EventArgs.Empty);
+            if (this.OnSuccess != null) this.OnSuccess(this, EventArgs.Empty);
         }
         #region Property UpdateCheckUrl
         /// <summary>
