@@ -483,12 +483,12 @@ namespace TormeZo.cKontoNET
 
             if (BankCode != "")
             {
-                arguments += "blz=" + StripArgumentQuotes(BankCode.ToString()) + "&";
+                arguments += "blz=" + StripArgumentQuotes(BankCode) + "&";
             }
 
             if (ZIP != "")
             {
-                arguments += "zip=" + StripArgumentQuotes(ZIP.ToString()) + "&";
+                arguments += "zip=" + StripArgumentQuotes(ZIP) + "&";
             }
 
             if (BankLocation != "")
