@@ -58,8 +58,6 @@ namespace SelreTix.Web.Downloader
                 System.IO.FileInfo fi = new System.IO.FileInfo(TargetFilePath);
 
                 bytesReceivedPreviously = (int)fi.Length;
-
-                fi = null;
             }
 
             System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(DownloadUrl);
@@ -88,7 +86,7 @@ namespace SelreTix.Web.Downloader
 
                     so.Write(by, 0, dl);
 
-                    int progress = (int)((float)so.Length / (float)(bytesReceivedPreviously + resp.ContentLength) * 100);
+                    int progress = (int)((float)so.Length / (bytesReceivedPreviously + resp.ContentLength) * 100);
                     ReportProgress(progress, DownloadUrl);
                 }
             }
