@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -29,6 +31,33 @@ namespace Tests
             Worker.RunWorkerAsync();
             Assert.True(done.WaitOne(30000));
             return error;
+        }
+
+        // Mono's WinForms hands worker events only to the first thread that made a window, so all windows live on one thread
+        private static readonly BlockingCollection<Action> windowWork = StartWindowThread();
+
+        private static BlockingCollection<Action> StartWindowThread()
+        {
+            BlockingCollection<Action> work = new BlockingCollection<Action>();
+            Thread thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
+        /// <summary>Runs a test's windows on the one window thread and passes its failure on.</summary>
+        public static void OnWindowThread(Action Body)
+        {
+            ExceptionDispatchInfo error = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            windowWork.Add(() =>
+            {
+                try { Body(); }
+                catch (Exception exception) { error = ExceptionDispatchInfo.Capture(exception); }
+                done.Set();
+            });
+            done.WaitOne();
+            error?.Throw();
         }
     }
 

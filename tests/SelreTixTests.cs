@@ -50,30 +50,33 @@ namespace Tests
         [Fact]
         public void CheckUpdateDownloadsListedFilesOnlyWhenVersionDiffers()
         {
-            string served = Helpers.NewFolder(), target = Helpers.NewFolder();
-            File.WriteAllText(Path.Combine(served, "tool.txt"), "new");
-            File.WriteAllText(Path.Combine(served, "data.txt"), "data");
-            File.WriteAllText(Path.Combine(target, "tool.txt"), "older content");
-            int successes = 0;
-
-            // a download that hangs closes its window and fails here instead of stopping the run
-            Timer watchdog = new Timer { Interval = 30000, Enabled = true };
-            watchdog.Tick += (sender, e) => { foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Close(); };
-            using (watchdog)
-            using (UpdateServer server = new UpdateServer(served, "2.0"))
+            Helpers.OnWindowThread(() =>
             {
-                // the same server again and again in one process: a check must leave no connection open
-                foreach (string currentVersion in new[] { "2.0", "1.0", "1.0" })
-                {
-                    WebUpdater updater = new WebUpdater(server.UpdateCheckUrl) { CurrentVersion = currentVersion, TargetFolder = target, ShowUpdateMessage = false };
-                    updater.OnSuccess += (sender, e) => successes++;
-                    updater.CheckUpdate();
-                    Assert.Equal(currentVersion == "2.0" ? "older content" : "new", File.ReadAllText(Path.Combine(target, "tool.txt")));
-                }
-            }
+                string served = Helpers.NewFolder(), target = Helpers.NewFolder();
+                File.WriteAllText(Path.Combine(served, "tool.txt"), "new");
+                File.WriteAllText(Path.Combine(served, "data.txt"), "data");
+                File.WriteAllText(Path.Combine(target, "tool.txt"), "older content");
+                int successes = 0;
 
-            Assert.Equal(2, successes);
-            Assert.Equal("data", File.ReadAllText(Path.Combine(target, "data.txt")));
+                // a download that hangs closes its window and fails here instead of stopping the run
+                Timer watchdog = new Timer { Interval = 30000, Enabled = true };
+                watchdog.Tick += (sender, e) => { foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Close(); };
+                using (watchdog)
+                using (UpdateServer server = new UpdateServer(served, "2.0"))
+                {
+                    // the same server again and again in one process: a check must leave no connection open
+                    foreach (string currentVersion in new[] { "2.0", "1.0", "1.0" })
+                    {
+                        WebUpdater updater = new WebUpdater(server.UpdateCheckUrl) { CurrentVersion = currentVersion, TargetFolder = target, ShowUpdateMessage = false };
+                        updater.OnSuccess += (sender, e) => successes++;
+                        updater.CheckUpdate();
+                        Assert.Equal(currentVersion == "2.0" ? "older content" : "new", File.ReadAllText(Path.Combine(target, "tool.txt")));
+                    }
+                }
+
+                Assert.Equal(2, successes);
+                Assert.Equal("data", File.ReadAllText(Path.Combine(target, "data.txt")));
+            });
         }
 
         private class KeyTextBox : TextBox
@@ -84,24 +87,27 @@ namespace Tests
         [Fact]
         public void EnterInAddedTextBoxClicksButton()
         {
-            int clicks = 0;
-            Form form = new Form();
-            Button button = new Button();
-            KeyTextBox text = new KeyTextBox();
-            button.Click += (sender, e) => clicks++;
-            form.Controls.Add(button);
-            form.Controls.Add(text);
-            new EnterButtonForm(button).AddControl(text);
-            form.Shown += (sender, e) =>
+            Helpers.OnWindowThread(() =>
             {
-                text.Press(Keys.A);
-                text.Press(Keys.Enter);
-                form.Close();
-            };
+                int clicks = 0;
+                Form form = new Form();
+                Button button = new Button();
+                KeyTextBox text = new KeyTextBox();
+                button.Click += (sender, e) => clicks++;
+                form.Controls.Add(button);
+                form.Controls.Add(text);
+                new EnterButtonForm(button).AddControl(text);
+                form.Shown += (sender, e) =>
+                {
+                    text.Press(Keys.A);
+                    text.Press(Keys.Enter);
+                    form.Close();
+                };
 
-            form.ShowDialog();
+                form.ShowDialog();
 
-            Assert.Equal(1, clicks);
+                Assert.Equal(1, clicks);
+            });
         }
     }
 }
